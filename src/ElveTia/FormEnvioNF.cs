@@ -5,7 +5,6 @@ using C1.Win.C1Input;
 using C1.Win.C1Ribbon;
 using System.Drawing;
 using C1.Win.C1FlexGrid;
-using C1.Win.C1FlexGrid.Util;
 using System.Data;
 using System.Data.OracleClient;
 
@@ -259,6 +258,7 @@ namespace QuavoVex
             string retorno = "";
             string respostaWS = "";
 
+            respostaWS = mUtil.StatusServico(_siglaWS, _tipoAmbiente, _nomeCertificadoEmpresa, "3.00", out retorno);
 
             retorno = IndentarXML(retorno);
 

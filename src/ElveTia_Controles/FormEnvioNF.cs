@@ -15,7 +15,6 @@ using C1.Win.C1BarCode;
 using C1.Win.C1Command;
 
 using C1.Win.C1FlexGrid;
-using C1.Win.C1FlexGrid.Util;
 using C1.Win.C1Input;
 using C1.Win.C1Ribbon;
 
@@ -23,7 +22,6 @@ using ClasseBelvebex;
 using ICSharpCode.SharpZipLib.Zip;
 using MDFe_Util;
 using NFSe_Util;
-using NFSe_Util.br.inf.portalfiscal.www;
 using System.Net.Security;
 
 
@@ -181,8 +179,6 @@ namespace QuavoVex
         private C1.Win.C1Input.C1Button btCancelarNFe;
 
         private C1.Win.C1Input.C1Button btConsMdfeNaoEncerrados;
-
-        private IContainer components;
 
         private SaveFileDialog DialogoBox;
 

@@ -11,7 +11,6 @@ using MDFe_Util;
 using C1.Win.C1BarCode;
 using C1.Win.C1Input;                  // Biblioteca para componentes Button
 using C1.Win.C1FlexGrid;               // Biblioteca para personalizar o Grid
-using C1.Win.C1FlexGrid.Util;          // Biblioteca para personalizar linhas
 using C1.Win.C1Command;
 using ClasseBelvebex;
 

@@ -87,6 +87,7 @@ namespace QuavoVex
                     }
                     nCT = Convert.ToInt32(p_nCT);
                     cDV = Convert.ToInt32(p_cCT);
+                    _chaveNFE = chCTe;
                 }
             }
 
