@@ -71,14 +71,20 @@ namespace C1.Win.C1FlexGrid
 
         public void SetCellCheck(int row, int col, CheckEnum check)
         {
-            base.Rows[row - 1].Cells[col] = new DataGridViewCheckBoxCell { Value = check == CheckEnum.Checked };
+            DataGridViewCellCollection celulas = base.Rows[row - 1].Cells;
+            if (!(celulas[col] is DataGridViewCheckBoxCell))
+            {
+                celulas.RemoveAt(col);
+                celulas.Insert(col, new DataGridViewCheckBoxCell());
+            }
+            celulas[col].Value = check == CheckEnum.Checked;
         }
 
         public CheckEnum GetCellCheck(int row, int col)
         {
             var cell = Cell(row, col) as DataGridViewCheckBoxCell;
             if (cell == null) return CheckEnum.None;
-            return true.Equals(cell.Value) ? CheckEnum.Checked : CheckEnum.Unchecked;
+            return true.Equals(cell.EditedFormattedValue) ? CheckEnum.Checked : CheckEnum.Unchecked;
         }
 
         public void SetCellImage(int row, int col, Image image)

@@ -22,7 +22,8 @@ como_postgres "psql -tAc \"select 1 from pg_database where datname = '$banco'\""
 }
 servidor=${BELVEBEX_BANCO%%/*}
 PGPASSWORD=$BELVEBEX_SENHA psql -q -h "${servidor%%:*}" -p "${servidor##*:}" -U "$BELVEBEX_USUARIO" -d "$banco" \
-    -v ON_ERROR_STOP=1 -f "$raiz/db/schema.sql" -f "$raiz/stubs/dados_exemplo.sql"
+    -v ON_ERROR_STOP=1 -f "$raiz/db/schema.sql" -f "$raiz/stubs/dados_exemplo.sql" \
+    -c "update sist_empresa set pasta_xml_nfe = '${BELVEBEX_PASTA_XML:-$raiz/xml}'"
 
 pgrep -x Xvfb >/dev/null || { Xvfb "$DISPLAY" -screen 0 1280x1024x24 >/dev/null 2>&1 & sleep 2; }
 

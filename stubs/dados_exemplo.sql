@@ -1,5 +1,5 @@
 -- Sample company for a try and for the tests (loaded after db/schema.sql): one company in the test environment
--- (nfe_tipo_ambiente 2), one user, three pending manifests of series 0 with route, vehicles, driver and documents.
+-- (nfe_tipo_ambiente 2; pasta_xml_nfe is made absolute by stubs/ambiente.sh), one user, three pending manifests of series 0 with route, vehicles, driver and documents.
 insert into sist_estado (sigla, codigo_ibge, nome) values
     ('SC', 42, 'Santa Catarina'), ('PR', 41, 'Paraná'), ('RS', 43, 'Rio Grande do Sul'), ('SP', 35, 'São Paulo');
 

@@ -45,7 +45,7 @@ namespace QuavoVex
         /// </summary>
         internal static C1TextBox Campo(Form dialogo, string rotulo, int topo, bool numerico)
         {
-            C1TextBox campo = new C1TextBox { Location = new Point(100, topo), Width = numerico ? 90 : 300, Name = "txt" + rotulo };
+            C1TextBox campo = new C1TextBox { Location = new Point(100, topo), Width = numerico ? 90 : 300 };
             if (numerico)
             {
                 campo.MaxLength = 9;
