@@ -8,7 +8,14 @@ namespace QuavoVex
         [STAThread]
         static void Main()
         {
-            Application.Run(FormEnvioNF.Default);
+            try
+            {
+                Application.Run(FormEnvioNF.Default);
+            }
+            catch (ObjectDisposedException)
+            {
+                // O Load encerra o programa descartando o formulário (parâmetros inválidos, versão desatualizada).
+            }
         }
     }
 }

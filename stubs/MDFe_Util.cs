@@ -217,9 +217,9 @@ namespace MDFe_Util
         }
 
         public int PegaDadosCertificado(ref string nome, out string mensagem, out string titular, out string cnpj,
-            out string diasVencimento, out string emissor, out string serie, out string vencimento)
+            out string serie, out string emissor, out string validoDesde, out string validoAte)
         {
-            mensagem = titular = cnpj = diasVencimento = emissor = serie = vencimento = "";
+            mensagem = titular = cnpj = serie = emissor = validoDesde = validoAte = "";
             X509Certificate2 certificado = Certificado(nome);
             if (certificado == null)
             {
@@ -234,10 +234,10 @@ namespace MDFe_Util
             nome = certificado.GetNameInfo(X509NameType.SimpleName, false);
             titular = nome.Split(':')[0];
             cnpj = CnpjCertificado(certificado);
-            diasVencimento = ((int)(certificado.NotAfter - DateTime.Now).TotalDays).ToString();
-            emissor = certificado.GetNameInfo(X509NameType.SimpleName, true);
             serie = certificado.SerialNumber;
-            vencimento = certificado.NotAfter.ToString("dd/MM/yyyy");
+            emissor = certificado.GetNameInfo(X509NameType.SimpleName, true);
+            validoDesde = certificado.NotBefore.ToString("dd/MM/yyyy");
+            validoAte = certificado.NotAfter.ToString("dd/MM/yyyy");
             return 6001;
         }
 

@@ -20,6 +20,7 @@ como_postgres "psql -tAc \"select 1 from pg_database where datname = '$banco'\""
     como_postgres "psql -qd $banco -c 'create extension orafce' \
         -c \"alter database $banco set search_path = \\\"\\\$user\\\", public, oracle\" -c \"alter database $banco set datestyle = 'ISO, DMY'\""
 }
+rm -rf "$SEFAZ_HOMOLOGACAO_PASTA" "${BELVEBEX_PASTA_XML:-$raiz/xml}"   # a fresh start: the database is loaded anew below
 servidor=${BELVEBEX_BANCO%%/*}
 PGPASSWORD=$BELVEBEX_SENHA psql -q -h "${servidor%%:*}" -p "${servidor##*:}" -U "$BELVEBEX_USUARIO" -d "$banco" \
     -v ON_ERROR_STOP=1 -f "$raiz/db/schema.sql" -f "$raiz/stubs/dados_exemplo.sql" \

@@ -105,6 +105,7 @@ namespace ElveTia.Tests
                 t.Clica("btCertificadoDigital");
 
                 Assert.StartsWith("Certificado: TRANSPORTES EXEMPLO LTDA:12345678000195\nTitular: TRANSPORTES EXEMPLO LTDA\nCPF/CNPJ: 12345678000195\n", t.Mensagens.Single());
+                Assert.Matches(@"\nsérie: [0-9A-F]+\nEmissor: TRANSPORTES EXEMPLO LTDA:12345678000195\nValidade: \d\d/\d\d/\d{4} à \d\d/\d\d/\d{4}$", t.Mensagens.Single());
             });
         }
     }
