@@ -20,6 +20,13 @@ namespace ElveTia.Tests
         }
 
         [Fact]
+        public void Inicio_registra_a_versao_mais_nova_do_programa()
+        {
+            Tela.Executa(t => Assert.Equal("1.0.0.0", Banco.Valor("select versao_mdfe from sist_empresa")),
+                preparo: "update sist_empresa set versao_mdfe = '0.9.0.0'");
+        }
+
+        [Fact]
         public void Inicio_sem_argumentos_e_recusado()
         {
             Tela.Executa(t =>

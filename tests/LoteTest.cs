@@ -77,6 +77,19 @@ namespace ElveTia.Tests
         }
 
         [Fact]
+        public void Gerar_lote_em_producao_e_rejeitado_pela_sefaz_de_homologacao()
+        {
+            Tela.Executa(t =>
+            {
+                t.Clica("btGerarNFeLote");
+
+                Assert.Equal("Não foi possível enviar o Lote de manifestos.\nVerifique as observações listadas e tente novamente.", t.Mensagens[0]);
+                Assert.Equal("1001|0|252|Rejeição: Ambiente informado diverge do Ambiente de recebimento|", t.Mensagens[2]);
+                Assert.Equal("0", Banco.Valor("select count(*) from coml_mdfe where recibo is not null"));
+            }, preparo: "update sist_empresa set nfe_tipo_ambiente = 1");
+        }
+
+        [Fact]
         public void Consultar_lote_autoriza_lote_enviado_antes()
         {
             Tela.Executa(t =>

@@ -33,10 +33,11 @@ namespace ElveTia.Tests
         /// <summary>Fills a dialog (FormCancelarNF, FormConsultaNFautorizada): its text fields in order, then the first button.</summary>
         public string[] Campos = new string[0];
 
-        public static void Executa(Action<Tela> passos, bool comArgumentos = true)
+        public static void Executa(Action<Tela> passos, bool comArgumentos = true, string preparo = null)
         {
             var tela = new Tela();
             Banco.Recarrega();
+            if (preparo != null) Banco.Executa(preparo);
             Directory.CreateDirectory(tela.Pasta);
             Banco.Executa("update sist_empresa set pasta_xml_nfe = '" + tela.Pasta + "'");
             Environment.SetEnvironmentVariable("SEFAZ_HOMOLOGACAO_PASTA", Path.Combine(tela.Pasta, "sefaz"));
