@@ -211,7 +211,7 @@ namespace System.Data.OracleClient
                 ? "select * from " + CommandText + "(" + string.Join(", ", entrada.Select(p => p.Nome + " => :" + p.Nome)) + ")"
                 : CommandText;
             var comando = new NpgsqlCommand(sql, Connection.Npg, Transaction?.Npg);
-            foreach (OracleParameter p in entrada.GroupBy(p => p.Nome.ToLowerInvariant()).Select(g => g.First()))
+            foreach (OracleParameter p in entrada)
                 comando.Parameters.Add(p.ParaNpgsql());
             return comando;
         }

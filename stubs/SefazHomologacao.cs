@@ -159,7 +159,10 @@ namespace MDFe_Util
             string chave = Valor(documento, "chMDFe"), tipo = Valor(documento, "tpEvento");
             string[] autorizacao = Autorizacao(chave);
             codigo = Valida(documento, "infEvento", chave.Length == 44 ? chave.Substring(6, 14) : "", out motivo);
-            if (codigo != 0) { }
+            if (codigo != 0)
+            {
+                // rejeitado pela validação comum
+            }
             else if (autorizacao == null)
             {
                 codigo = 217;
