@@ -218,28 +218,28 @@ language sql as $$
      order by ordem
 $$;
 
-create function pkgnfe.mdfe_modal(p_empresa numeric, p_filial numeric, p_manifesto numeric, p_serie varchar)
-returns table (xnome varchar, cpf varchar, placa varchar, tara integer, capkg_opc integer, capm3_opc integer, tprod varchar,
-    tpcar varchar, uf varchar, versaomodal text, rntrc varchar)
-language sql as $$
-    select o.nome, o.cpf, v.placa, v.tara, v.capacidade_kg, v.capacidade_m3, v.tipo_rodado, v.tipo_carroceria, v.uf, '3.00', e.rntrc
+-- Veículo de tração e reboque de cada manifesto, com o condutor
+create view pkgnfe.mdfe_veiculo as
+    select m.empresa, m.filial, m.manifesto, m.serie, v.placa = m.reboque reboque, o.nome xnome, o.cpf, v.placa, v.tara,
+           v.capacidade_kg capkg_opc, v.capacidade_m3 capm3_opc, v.tipo_rodado tprod, v.tipo_carroceria tpcar, v.uf,
+           '3.00'::text versaomodal, e.rntrc
       from coml_mdfe m
-      join coml_veiculo v on v.placa = m.veiculo
+      join coml_veiculo v on v.placa in (m.veiculo, m.reboque)
       join sist_empresa e on e.empresa = m.empresa and e.filial = m.filial
-      left join coml_motorista o on o.codigo = m.motorista
-     where m.empresa = p_empresa and m.filial = p_filial and m.manifesto = p_manifesto and m.serie = p_serie
+      left join coml_motorista o on o.codigo = m.motorista;
+
+create function pkgnfe.mdfe_modal(p_empresa numeric, p_filial numeric, p_manifesto numeric, p_serie varchar)
+returns setof pkgnfe.mdfe_veiculo
+language sql as $$
+    select * from pkgnfe.mdfe_veiculo
+     where empresa = p_empresa and filial = p_filial and manifesto = p_manifesto and serie = p_serie and not reboque
 $$;
 
 create function pkgnfe.mdfe_modal_reboque(p_empresa numeric, p_filial numeric, p_manifesto numeric, p_serie varchar)
-returns table (xnome varchar, cpf varchar, placa varchar, tara integer, capkg_opc integer, capm3_opc integer, tprod varchar,
-    tpcar varchar, uf varchar, versaomodal text, rntrc varchar)
+returns setof pkgnfe.mdfe_veiculo
 language sql as $$
-    select o.nome, o.cpf, v.placa, v.tara, v.capacidade_kg, v.capacidade_m3, v.tipo_rodado, v.tipo_carroceria, v.uf, '3.00', e.rntrc
-      from coml_mdfe m
-      join coml_veiculo v on v.placa = m.reboque
-      join sist_empresa e on e.empresa = m.empresa and e.filial = m.filial
-      left join coml_motorista o on o.codigo = m.motorista
-     where m.empresa = p_empresa and m.filial = p_filial and m.manifesto = p_manifesto and m.serie = p_serie
+    select * from pkgnfe.mdfe_veiculo
+     where empresa = p_empresa and filial = p_filial and manifesto = p_manifesto and serie = p_serie and reboque
 $$;
 
 create function pkgnfe.mdfe_cte(p_empresa numeric, p_filial numeric, p_manifesto numeric, p_serie varchar)
