@@ -220,7 +220,7 @@ $$;
 
 -- Veículo de tração e reboque de cada manifesto, com o condutor
 create view pkgnfe.mdfe_veiculo as
-    select m.empresa, m.filial, m.manifesto, m.serie, v.placa = m.reboque reboque, o.nome xnome, o.cpf, v.placa, v.tara,
+    select m.empresa, m.filial, m.manifesto, m.serie, coalesce(v.placa = m.reboque, false) reboque, o.nome xnome, o.cpf, v.placa, v.tara,
            v.capacidade_kg capkg_opc, v.capacidade_m3 capm3_opc, v.tipo_rodado tprod, v.tipo_carroceria tpcar, v.uf,
            '3.00'::text versaomodal, e.rntrc
       from coml_mdfe m

@@ -35,6 +35,12 @@ namespace ElveTia.Tests
                 Assert.Equal(Banco.Valor("select protocolo from coml_mdfe where manifesto = 1003"), proc.GetElementsByTagName("nProt")[0].InnerText);
                 Assert.Equal(2, proc.GetElementsByTagName("infNFe").Count);
                 Assert.Equal("PR", proc.GetElementsByTagName("UFPer")[0].InnerText);
+
+                var semReboque = new XmlDocument();
+                semReboque.LoadXml(Banco.Valor("select xml_procmdfe from coml_mdfe where manifesto = 1002"));
+                var tracao = (XmlElement)semReboque.GetElementsByTagName("veicTracao")[0];
+                Assert.Equal("ABC1D23", tracao["placa"].InnerText);
+                Assert.NotNull(tracao["condutor"]);
             });
         }
 
