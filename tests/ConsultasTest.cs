@@ -95,6 +95,16 @@ namespace ElveTia.Tests
                 Assert.Contains("(Número: 1001   Série: 0", pdf);
                 Assert.Contains("(Protocolo de autorização: " + Banco.Valor("select protocolo from coml_mdfe where manifesto = 1001"), pdf);
                 Assert.Equal("1001", Banco.Valor("select string_agg(manifesto::text, ',') from coml_mdfe where impressa = 'S'"));
+
+                // O PDF não pode ser gravado: o manifesto não é marcado como impresso
+                Directory.CreateDirectory(Path.Combine(t.Pasta, "MDFE", "MDFe" + Banco.Valor("select chave_mdfe from coml_mdfe where manifesto = 1002") + ".pdf"));
+                t.Grade.SetCellCheck(1, 3, CheckEnum.Unchecked);
+                t.Grade.SetCellCheck(2, 3, CheckEnum.Checked);
+                t.Mensagens.Clear();
+                t.Clica("btGerarPDFlote");
+
+                Assert.StartsWith("Erro: ", t.Mensagens.Single());
+                Assert.Equal("1001", Banco.Valor("select string_agg(manifesto::text, ',') from coml_mdfe where impressa = 'S'"));
             });
         }
 

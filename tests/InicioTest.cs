@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Forms;
 using C1.Win.C1Input;
 using Xunit;
@@ -31,9 +32,26 @@ namespace ElveTia.Tests
         {
             Tela.Executa(t =>
             {
-                Assert.Equal("Houve Violação nos Parâmetros.", t.Mensagens[0]);
+                Assert.Equal(new[] { "Houve Violação nos Parâmetros." }, t.Mensagens);
                 Assert.True(t.Form.IsDisposed);
             }, comArgumentos: false);
+        }
+
+        [Fact]
+        public void Inicio_para_quando_a_empresa_nao_tem_dados_ou_a_versao_nao_e_registrada()
+        {
+            foreach (string[] caso in new[]
+            {
+                new[] { "update sist_empresa set cidade = null", "Não foi possível ler os dados para a empresa 1/1. Utilize o programa 2 para cadastrar as informações para MDFe" },
+                new[] { "update sist_empresa set versao_mdfe = '0.9.0.0'; alter table sist_empresa add check (versao_mdfe <> '1.0.0.0')", "Não foi possível registrar a nova versão do programa MDFe Belvebex." }
+            })
+            {
+                Tela.Executa(t =>
+                {
+                    Assert.Equal(new[] { caso[1] }, t.Mensagens);
+                    Assert.False(Directory.Exists(Path.Combine(t.Pasta, "MDFE", "ErroXML")));
+                }, preparo: caso[0]);
+            }
         }
     }
 }

@@ -20,8 +20,10 @@ namespace ElveTia.Tests
                     if (texto == "Lote Enviado com Sucesso." && chaveNaGrade == null) chaveNaGrade = (string)t.Grade.GetData(1, 3);
                     return DialogResult.Yes;
                 };
+                string inicio = Banco.Valor("select now()::text");
                 t.Clica("btGerarNFeLote");
 
+                Assert.Equal("0", Banco.Valor("select count(*) from pg_stat_activity where usename = current_user and pid <> pg_backend_pid() and backend_start >= '" + inicio + "'"));
                 Assert.Contains("MDFE: 1003 validado com sucesso!", t.Mensagens);
                 Assert.Equal("3", Banco.Valor("select count(*) from coml_mdfe where mdfe_autorizada = 'S' and protocolo = numero_protocolo and lote_numero = 1 and encode(substr(codigo_barras_mdfe, 1, 3), 'hex') = 'ffd8ff'"));
                 Assert.Equal(Banco.Valor("select chave_mdfe from coml_mdfe where manifesto = 1001"), chaveNaGrade);
@@ -34,6 +36,7 @@ namespace ElveTia.Tests
                 Assert.True(assinatura.CheckSignature());
                 Assert.Equal(Banco.Valor("select protocolo from coml_mdfe where manifesto = 1003"), proc.GetElementsByTagName("nProt")[0].InnerText);
                 Assert.Equal(2, proc.GetElementsByTagName("infNFe").Count);
+                Assert.Equal(1, proc.GetElementsByTagName("infCTe").Count);
                 Assert.Equal("PR", proc.GetElementsByTagName("UFPer")[0].InnerText);
 
                 var semReboque = new XmlDocument();
@@ -41,7 +44,7 @@ namespace ElveTia.Tests
                 var tracao = (XmlElement)semReboque.GetElementsByTagName("veicTracao")[0];
                 Assert.Equal("ABC1D23", tracao["placa"].InnerText);
                 Assert.NotNull(tracao["condutor"]);
-            });
+            }, preparo: "insert into coml_mdfe_documento values (1, 1, 1003, '0', '42261212345678000195570010000009991876543219', 3, null)");
         }
 
         [Fact]

@@ -433,7 +433,7 @@ namespace QuavoVex
                         ConfirmaSelect = true;
 
                         string numeroNota           = _gridResumo.GetData(i, 0).ToString();
-                        string numeroSerieNota      = _gridResumo.GetData(i, 1).ToString();
+                        string numeroSerieNota      = _numeroSerie;
                         linha++;
 
                         try
@@ -488,7 +488,7 @@ namespace QuavoVex
                             {
                                 gridEmail.SetData(linha, 2, "E-mail enviado com Sucesso!");
 
-                                _gridResumo.SetData(i, 5, "E-mail:   " + DateTime.Now.ToShortDateString() + "." + _gridResumo.GetData(i, 5).ToString().Substring(21));
+                                _gridResumo.SetData(i, 5, "E-mail:   " + DateTime.Now.ToShortDateString() + "." + _gridResumo.GetData(i, 5).ToString().Substring(_gridResumo.GetData(i, 5).ToString().StartsWith("E-mail:") ? 21 : 0));
                                 _gridResumo.SetCellImage(i, 5, QuavoVex.Properties.Resources.enviado);
                             }
                             else
@@ -643,6 +643,7 @@ namespace QuavoVex
                         comando.Dispose();
                         Conec.Dispose();
                         Conec.Close();
+                        return;
                     }
                     finally
                     {

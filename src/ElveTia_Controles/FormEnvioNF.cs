@@ -366,6 +366,8 @@ namespace QuavoVex
                     base.Dispose();
 
                     Application.Exit();
+
+                    return;
                 }
 
                 _empresa = Convert.ToInt32(_empresaAmbiente);
@@ -481,6 +483,8 @@ namespace QuavoVex
                     conn.Close();
 
                     Application.Exit();
+
+                    return;
                 }
 
                 comando.Dispose();
@@ -527,6 +531,8 @@ namespace QuavoVex
                         "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                     Application.Exit();
+
+                    return;
                 }
             }
             else if (nRetVersaoAtual < nRetVersaoBanco)
@@ -542,6 +548,8 @@ namespace QuavoVex
                 Dispose();
 
                 Application.Exit();
+
+                return;
             }
 
             strSql = "select pasta_xml_nfe from sist_empresa where empresa = " + _empresa + " and filial = " + _filial;

@@ -120,6 +120,7 @@ namespace QuavoVex
                         cmd_.Dispose();
                         cBD_getXMLNFe.Dispose();
                         cBD_getXMLNFe.Close();
+                        return;
                     }
 
                     // fechamento da conexão do bd
@@ -369,6 +370,7 @@ namespace QuavoVex
                                         }
                                         catch (OracleException Err1)
                                         {
+                                            bdAtualizaNota.Close();
                                             MessageBox.Show(Err1.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                                             this._formErroNF.dadosGradeResumo(Ult_Num_Nota, prefixoNota, DesnRetRecepcao, DescResposta, string.Empty);
                                             this._formErroNF.ShowDialog();
@@ -511,6 +513,7 @@ namespace QuavoVex
                         catch (Exception)
                         {
                             MessageBox.Show("Erro ao gravar retorno Manifesto!");
+                            continue;
                         }
                         finally
                         {
@@ -590,6 +593,7 @@ namespace QuavoVex
                             }
                             catch (OracleException e2)
                             {
+                                bdAtualizaNota.Close();
                                 throw new Exception("Erro na atualização da chave no Mdfe ", e2);
                             }
 
@@ -611,6 +615,7 @@ namespace QuavoVex
                             }
                             catch (OracleException e2)
                             {
+                                bdAtualizaNota.Close();
                                 throw new Exception("Erro na atualização da chave no Mdfe ", e2);
                             }
 
@@ -643,12 +648,14 @@ namespace QuavoVex
                             MessageBox.Show(Err1.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             this._formErroNF.dadosGradeResumo(Convert.ToInt32(manifesto), Prefixo, errCodigo, errDescricao, string.Empty);
                             this._formErroNF.ShowDialog();
+                            continue;
                         }
                         catch (Exception Err)
                         {
                             MessageBox.Show(Err.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                             this._formErroNF.dadosGradeResumo(Convert.ToInt32(manifesto), Prefixo, "Carta Correção NFe: Não foi possível efetuar a atualização do manifesto na base de dados.", Err.Message, string.Empty);
                             this._formErroNF.ShowDialog();
+                            continue;
                         }
 
                         MessageBox.Show("MDFE: " + manifesto + " validado com sucesso!", "Consulta lotes MDFe", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -222,7 +222,7 @@ namespace QuavoVex
 			int _pos = xmlResposta.IndexOf(@"<nProt>", 1) + 7;
 			int _fim = xmlResposta.IndexOf(@"</nProt>", _pos);
 			string _protocolo = xmlResposta.Substring(_pos, (_fim - _pos));
-			_pos = xmlResposta.IndexOf(@"<verAplic>", 1) + 9;
+			_pos = xmlResposta.IndexOf(@"<verAplic>", 1) + 10;
 			_fim = xmlResposta.IndexOf(@"</verAplic>", _pos);
 			string _ver = xmlResposta.Substring(_pos, (_fim - _pos));
 			_pos = xmlResposta.IndexOf(@"<digVal>", 1) + 8;
@@ -454,6 +454,7 @@ namespace QuavoVex
 					"<br>" + foneEmpresaRemetente + ".</font>";
 
 				//Anexos
+				foreach (Attachment anexoAnterior in email.Attachments) anexoAnterior.Dispose();
 				email.Attachments.Clear();
 
 				Attachment anexo;

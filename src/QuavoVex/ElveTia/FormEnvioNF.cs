@@ -248,6 +248,7 @@ namespace QuavoVex
             if (justificativa.Length == 0)
             {
                 MessageBox.Show("É necessário informar uma justificativa para o cancelamento do Manifesto");
+                btCancelarNFe.Dispose();
                 return;
             }
 
@@ -378,6 +379,7 @@ namespace QuavoVex
                             }
                             catch (OracleException ex)
                             {
+                                cn.Close();
                                 MessageBox.Show(ex.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 _formErroNF.dadosGradeResumo(_notaFiscal, _serie, _xml_retorno, motivo, string.Empty);
                                 _formErroNF.ShowDialog();
@@ -581,6 +583,7 @@ namespace QuavoVex
                             }
                             catch (OracleException ex)
                             {
+                                cn.Close();
                                 MessageBox.Show(ex.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 _formErroNF.dadosGradeResumo(_notaFiscal, _serie, _xml_retorno, motivo, string.Empty);
                                 _formErroNF.ShowDialog();

@@ -104,6 +104,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
 
@@ -147,6 +148,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
@@ -201,6 +203,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             string chave_cte = "";
@@ -271,6 +274,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
@@ -307,7 +311,7 @@ namespace QuavoVex
 
                     string condutor = mUtil.condutor(p_xNomeCond, p_cpf);
 
-                    veicReboque = mUtil.veicReboque_v3(chassi, p_placa, "", p_tara, p_capKG, p_capM3, capKG_Opc2,
+                    veicReboque += mUtil.veicReboque_v3(chassi, p_placa, "", p_tara, p_capKG, p_capM3, capKG_Opc2,
                         p_tpCar, p_UF);
                 }
             }
@@ -325,6 +329,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             string contrato = mUtil.infCont_NT2020001("", cpfContratante, cnpjContratante, "");
@@ -416,9 +421,10 @@ namespace QuavoVex
                     finally
                     {
                         cmdNotas.Dispose();
+                        conMDFe2.Close();
                     }
 
-                    infMunDescarga += mUtil.infMunDescarga(codigoMunicipio, municipio, infCTe, notas, agrupamento);
+                    infMunDescarga += mUtil.infMunDescarga(codigoMunicipio, municipio, "", notas, agrupamento);
                 }
             }
 
@@ -435,6 +441,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
@@ -477,6 +484,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
 
@@ -568,7 +576,7 @@ namespace QuavoVex
 
                     if (p_APOLICE_SEGURO.Length > 0)
                     {
-                        seguroAverb = mUtil.nAver(p_AVERBACAO_SEGURO);
+                        seguroAverb = seguroAverb.Length > 0 ? seguroAverb : mUtil.nAver(p_AVERBACAO_SEGURO);
                         seg = mUtil.seg(p_RESP_SEGURO, p_CNPJCPF_RESP_SEGURO, nomeContrata, p_NOME_SEGURADORA, p_CNPJ_SEGURADORA, p_APOLICE_SEGURO, seguroAverb);
                     }
 
@@ -598,6 +606,7 @@ namespace QuavoVex
             finally
             {
                 cmdCTe.Dispose();
+                conMDFe.Close();
             }
 
             qrCode = "https://dfe-portal.svrs.rs.gov.br/mdfe/qrCode";
