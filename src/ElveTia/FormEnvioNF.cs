@@ -488,7 +488,8 @@ namespace QuavoVex
                             {
                                 gridEmail.SetData(linha, 2, "E-mail enviado com Sucesso!");
 
-                                _gridResumo.SetData(i, 5, "E-mail:   " + DateTime.Now.ToShortDateString() + "." + _gridResumo.GetData(i, 5).ToString().Substring(_gridResumo.GetData(i, 5).ToString().StartsWith("E-mail:") ? 21 : 0));
+                                string situacaoEnvio = _gridResumo.GetData(i, 5).ToString();
+                                _gridResumo.SetData(i, 5, "E-mail:   " + DateTime.Now.ToShortDateString() + "." + situacaoEnvio.Substring(situacaoEnvio.StartsWith("E-mail:") ? 21 : 0));
                                 _gridResumo.SetCellImage(i, 5, QuavoVex.Properties.Resources.enviado);
                             }
                             else
