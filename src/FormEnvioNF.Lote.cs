@@ -274,7 +274,7 @@ namespace QuavoVex
                         validaLote = true;
                         strXmlEnvioEmProcessamento = result;
 
-                        this._gridResumo.AddItem(Ult_Num_Nota.ToString() + "\t" + prefixoNota + "\t" + dat["emissao"] + "\t" + this._chaveNFE + "\t\tN");
+                        this._gridResumo.AddItem(Ult_Num_Nota.ToString() + "\t" + prefixoNota + "\t" + dat["emissao"] + "\t" + this._chaveMDFe + "\t\tN");
                         this._gridResumo.SetCellCheck(this._gridResumo.Rows.Count - 1, 4, CheckEnum.Unchecked);
 
                         if (validaLote)

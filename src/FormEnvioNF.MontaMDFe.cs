@@ -9,7 +9,7 @@ namespace QuavoVex
         {
             string retorno;
             int cUF, tpAmb, tpEmit, mod, serie, nMDF;
-            int nCT = 0;
+            int cMDF = 0;
             int cDV = 0;
             int tpEmis, modal;
             string dhEmi_300, procEmi, verProc, UFIni, UFFim, cMunCarrega, xMunCarrega;
@@ -33,7 +33,7 @@ namespace QuavoVex
             string rodo = "";
             string infRespTec = "";
             string infAdic = "";
-            string chCTe = "";
+            string chMDFe = "";
             string seg = "";
             string seguroAverb = "";
             string cnpj = "";
@@ -43,57 +43,56 @@ namespace QuavoVex
             Classe.Sessao = _sessaoAmbiente;
             OracleConnection conMDFe = Classe.ConexaoBanco();
             OracleConnection conMDFe2 = Classe.ConexaoBanco();
-            conMDFe = Classe.ConexaoBanco();
 
-            OracleCommand cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_chave");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            OracleCommand cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_chave");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_mdfe_chave", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_mdfe_chave", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    string p_cUF = readerCTe["cUF"].ToString();
-                    string p_anoCTe = readerCTe["ano"].ToString();
-                    string p_mesCTe = readerCTe["mes"].ToString();
-                    cnpj = readerCTe["cnpj"].ToString();
-                    string p_modCTe = readerCTe["modelo"].ToString();
-                    string p_serieCTe = readerCTe["serie"].ToString();
-                    string p_nCTe = readerCTe["numero"].ToString();
-                    string p_tpEmiCTe = readerCTe["tpemis"].ToString();
-                    string p_cCTe = readerCTe["codigoseguranca"].ToString();
-                    string p_nCT = "";
-                    string p_cCT = "";
+                    string p_cUF = readerMDFe["cUF"].ToString();
+                    string p_anoMDFe = readerMDFe["ano"].ToString();
+                    string p_mesMDFe = readerMDFe["mes"].ToString();
+                    cnpj = readerMDFe["cnpj"].ToString();
+                    string p_modMDFe = readerMDFe["modelo"].ToString();
+                    string p_serieMDFe = readerMDFe["serie"].ToString();
+                    string p_nMDFe = readerMDFe["numero"].ToString();
+                    string p_tpEmiMDFe = readerMDFe["tpemis"].ToString();
+                    string p_cMDFe = readerMDFe["codigoseguranca"].ToString();
+                    string p_cMDF = "";
+                    string p_cDV = "";
 
-                    long m = mUtil.CriaChaveDFe(p_cUF, p_anoCTe, p_mesCTe, cnpj, p_modCTe, p_serieCTe,
-                        p_nCTe, p_tpEmiCTe, p_cCTe, out mensagemChave, out p_nCT, out p_cCT, out chCTe);
+                    long retornoChave = mUtil.CriaChaveDFe(p_cUF, p_anoMDFe, p_mesMDFe, cnpj, p_modMDFe, p_serieMDFe,
+                        p_nMDFe, p_tpEmiMDFe, p_cMDFe, out mensagemChave, out p_cMDF, out p_cDV, out chMDFe);
 
-                    if (m != 5601)
+                    if (retornoChave != 5601)
                     {
                         _flagErroNota = true;
                         _formErroNF.dadosGradeResumo(pManifesto, _numeroSerie, "Gerando chave MDFe DLL: ", mensagemChave, string.Empty);
                         return "";
                     }
-                    nCT = Convert.ToInt32(p_nCT);
-                    cDV = Convert.ToInt32(p_cCT);
-                    _chaveNFE = chCTe;
+                    cMDF = Convert.ToInt32(p_cMDF);
+                    cDV = Convert.ToInt32(p_cDV);
+                    _chaveMDFe = chMDFe;
                 }
             }
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -103,32 +102,32 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_PERCURSO");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_PERCURSO");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_PERCURSO", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_PERCURSO", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    string p_Perc = readerCTe["UFPer"].ToString();
+                    string p_Perc = readerMDFe["UFPer"].ToString();
 
                     infPercurso += mUtil.infPercurso(p_Perc);
 
@@ -137,7 +136,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -147,41 +146,41 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_MODAL");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_MODAL");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_MODAL", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_MODAL", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    string p_xNomeCond = readerCTe["xNome"].ToString();
-                    string p_cpf = readerCTe["CPF"].ToString();
-                    string p_placa = readerCTe["placa"].ToString();
-                    string p_tara = readerCTe["tara"].ToString();
-                    string p_capKG = readerCTe["capKG_Opc"].ToString();
-                    string p_capM3 = readerCTe["capM3_Opc"].ToString();
-                    string p_tpRod = readerCTe["tpRod"].ToString();
-                    string p_tpCar = readerCTe["tpCar"].ToString();
-                    string p_UF = readerCTe["UF"].ToString();
-                    versaoModal = readerCTe["versaoModal"].ToString();
-                    RNTRC = readerCTe["RNTRC"].ToString();
+                    string p_xNomeCond = readerMDFe["xNome"].ToString();
+                    string p_cpf = readerMDFe["CPF"].ToString();
+                    string p_placa = readerMDFe["placa"].ToString();
+                    string p_tara = readerMDFe["tara"].ToString();
+                    string p_capKG = readerMDFe["capKG_Opc"].ToString();
+                    string p_capM3 = readerMDFe["capM3_Opc"].ToString();
+                    string p_tpRod = readerMDFe["tpRod"].ToString();
+                    string p_tpCar = readerMDFe["tpCar"].ToString();
+                    string p_UF = readerMDFe["UF"].ToString();
+                    versaoModal = readerMDFe["versaoModal"].ToString();
+                    RNTRC = readerMDFe["RNTRC"].ToString();
 
                     string condutor = mUtil.condutor(p_xNomeCond, p_cpf);
 
@@ -192,7 +191,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -202,7 +201,7 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
@@ -212,15 +211,15 @@ namespace QuavoVex
             string infANTT = "";
             string documentoContratante = "";
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_CTE");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_CTE");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_CTE", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_CTE", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
@@ -230,25 +229,25 @@ namespace QuavoVex
 
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
-                while (readerCTe.Read())
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
+                while (readerMDFe.Read())
                 {
-                    documentoContratante = readerCTe["cnpj"].ToString();
-                    if (readerCTe["cnpj"].ToString().Length > 12)
+                    documentoContratante = readerMDFe["cnpj"].ToString();
+                    if (readerMDFe["cnpj"].ToString().Length > 12)
                     {
-                        cnpjContratante = readerCTe["cnpj"].ToString();
+                        cnpjContratante = readerMDFe["cnpj"].ToString();
                         cpfContratante = "";
                     }
                     else
                     {
-                        cpfContratante = readerCTe["cnpj"].ToString();
+                        cpfContratante = readerMDFe["cnpj"].ToString();
                         cnpjContratante = "";
                     }
 
-                    codigoMunicipio = readerCTe["ibge"].ToString();
-                    municipio = readerCTe["descricao"].ToString();
-                    chave_cte = readerCTe["chave_cte"].ToString();
+                    codigoMunicipio = readerMDFe["ibge"].ToString();
+                    municipio = readerMDFe["descricao"].ToString();
+                    chave_cte = readerMDFe["chave_cte"].ToString();
 
                     infCTe += mUtil.infCTe_v3(chave_cte, "", "", "", "");
 
@@ -263,7 +262,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -273,41 +272,41 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_MODAL_REBOQUE");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_MODAL_REBOQUE");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_MODAL_REBOQUE", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_MODAL_REBOQUE", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    string p_xNomeCond = readerCTe["xNome"].ToString();
-                    string p_cpf = readerCTe["CPF"].ToString();
-                    string p_placa = readerCTe["placa"].ToString();
-                    string p_tara = readerCTe["tara"].ToString();
-                    string p_capKG = readerCTe["capKG_Opc"].ToString();
-                    string p_capM3 = readerCTe["capM3_Opc"].ToString();
-                    string p_tpRod = readerCTe["tpRod"].ToString();
-                    string p_tpCar = readerCTe["tpCar"].ToString();
-                    string p_UF = readerCTe["UF"].ToString();
-                    versaoModal = readerCTe["versaoModal"].ToString();
-                    RNTRC = readerCTe["RNTRC"].ToString();
+                    string p_xNomeCond = readerMDFe["xNome"].ToString();
+                    string p_cpf = readerMDFe["CPF"].ToString();
+                    string p_placa = readerMDFe["placa"].ToString();
+                    string p_tara = readerMDFe["tara"].ToString();
+                    string p_capKG = readerMDFe["capKG_Opc"].ToString();
+                    string p_capM3 = readerMDFe["capM3_Opc"].ToString();
+                    string p_tpRod = readerMDFe["tpRod"].ToString();
+                    string p_tpCar = readerMDFe["tpCar"].ToString();
+                    string p_UF = readerMDFe["UF"].ToString();
+                    versaoModal = readerMDFe["versaoModal"].ToString();
+                    RNTRC = readerMDFe["RNTRC"].ToString();
 
                     string condutor = mUtil.condutor(p_xNomeCond, p_cpf);
 
@@ -318,7 +317,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -328,7 +327,7 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
@@ -344,15 +343,15 @@ namespace QuavoVex
             rodo = mUtil.rodo_v3(versaoModal, infANTT, veicPrincipal, veicReboque, "", descricaoINT2020001);
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_NOTAS_IBGE");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_NOTAS_IBGE");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_NOTAS_IBGE", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_NOTAS_IBGE", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
@@ -361,12 +360,12 @@ namespace QuavoVex
 
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
-                while (readerCTe.Read())
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
+                while (readerMDFe.Read())
                 {
-                    codigoMunicipio = readerCTe["ibge"].ToString();
-                    municipio = readerCTe["descricao"].ToString();
+                    codigoMunicipio = readerMDFe["ibge"].ToString();
+                    municipio = readerMDFe["descricao"].ToString();
 
                     notas = "";
                     agrupamento = "";
@@ -387,20 +386,20 @@ namespace QuavoVex
                     {
                         conMDFe2.Open();
 
-                        OracleDataReader readerCTe2 = Classe.DBReader();
-                        readerCTe2 = cmdNotas.ExecuteReader();
+                        OracleDataReader readerNotas = Classe.DBReader();
+                        readerNotas = cmdNotas.ExecuteReader();
 
-                        while (readerCTe2.Read())
+                        while (readerNotas.Read())
                         {
                             qtNF += 1;
 
-                            string chaveNfe = readerCTe2["chNFe"].ToString();
+                            string chaveNfe = readerNotas["chNFe"].ToString();
                             string segCodBarra = "";
                             string p_prod = "";
                             string cop_barras = "";
 
-                            codigoMunicipio = readerCTe2["ibge"].ToString();
-                            municipio = readerCTe2["descricao"].ToString();
+                            codigoMunicipio = readerNotas["ibge"].ToString();
+                            municipio = readerNotas["descricao"].ToString();
 
                             notas += mUtil.infNFe_v3(chaveNfe, segCodBarra, p_prod, cop_barras, "");
                         }
@@ -430,7 +429,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -440,20 +439,20 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE_AVERBACAO");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE_AVERBACAO");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_MDFE_AVERBACAO", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_MDFE_AVERBACAO", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
@@ -461,19 +460,19 @@ namespace QuavoVex
 
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    codAverbacao = readerCTe["AVERBACAO_SEGURO"].ToString();
+                    codAverbacao = readerMDFe["AVERBACAO_SEGURO"].ToString();
                     seguroAverb += mUtil.nAver(codAverbacao);
                 }
             }
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -483,7 +482,7 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
@@ -495,64 +494,64 @@ namespace QuavoVex
             string infQrParam = "";
 
             conMDFe = Classe.ConexaoBanco();
-            cmdCTe = Classe.ConexaoComando("pkgNFE.MDFE");
-            cmdCTe.Connection = conMDFe;
-            cmdCTe.CommandType = System.Data.CommandType.StoredProcedure;
+            cmdMDFe = Classe.ConexaoComando("pkgNFE.MDFE");
+            cmdMDFe.Connection = conMDFe;
+            cmdMDFe.CommandType = System.Data.CommandType.StoredProcedure;
 
-            cmdCTe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
-            cmdCTe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
-            cmdCTe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
-            cmdCTe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
-            cmdCTe.Parameters.Add("cur_mdfe", OracleType.Cursor).Direction = ParameterDirection.Output;
+            cmdMDFe.Parameters.Add("p_empresa", OracleType.Number, 5).Value = _empresa;
+            cmdMDFe.Parameters.Add("p_filial", OracleType.Number, 5).Value = _filial;
+            cmdMDFe.Parameters.Add("p_manifesto", OracleType.Number, 50).Value = pManifesto;
+            cmdMDFe.Parameters.Add("p_serie", OracleType.VarChar, 5).Value = _numeroSerie;
+            cmdMDFe.Parameters.Add("cur_mdfe", OracleType.Cursor).Direction = ParameterDirection.Output;
 
             try
             {
                 conMDFe.Open();
 
-                OracleDataReader readerCTe = Classe.DBReader();
-                readerCTe = cmdCTe.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdMDFe.ExecuteReader();
 
 
-                while (readerCTe.Read())
+                while (readerMDFe.Read())
                 {
-                    cUF = Convert.ToInt32(readerCTe["CUF"].ToString());
-                    tpAmb = Convert.ToInt32(readerCTe["TPAMB"].ToString());
-                    tpEmit = Convert.ToInt32(readerCTe["TPEMIT"].ToString());
+                    cUF = Convert.ToInt32(readerMDFe["CUF"].ToString());
+                    tpAmb = Convert.ToInt32(readerMDFe["TPAMB"].ToString());
+                    tpEmit = Convert.ToInt32(readerMDFe["TPEMIT"].ToString());
                     if (chave_cte.Length > 0)
                     {
                         tpEmit = 1;
                     }
-                    mod = Convert.ToInt32(readerCTe["MOD"].ToString());
-                    serie = Convert.ToInt32(readerCTe["SERIE"].ToString());
-                    nMDF = Convert.ToInt32(readerCTe["NMDF"].ToString());
-                    modal = Convert.ToInt32(readerCTe["MODAL"].ToString());
-                    dhEmi_300 = readerCTe["dhEmi_300"].ToString();
-                    tpEmis = Convert.ToInt32(readerCTe["TPEMIS"].ToString());
-                    procEmi = readerCTe["PROCEMI"].ToString();
-                    verProc = readerCTe["VERPROC"].ToString();
-                    UFIni = readerCTe["UFINI"].ToString();
-                    UFFim = readerCTe["UFFIM"].ToString();
-                    cMunCarrega = readerCTe["CMUNCARREGA"].ToString();
-                    xMunCarrega = readerCTe["XMUNCARREGA"].ToString();
-                    cnpj = readerCTe["CNPJ"].ToString();
-                    string p_IE = readerCTe["IE"].ToString();
-                    string p_xNome = readerCTe["XNOME"].ToString();
-                    string p_xFant = readerCTe["XFANT_OPC"].ToString();
-                    string p_xLgr = readerCTe["XLGR"].ToString();
-                    string p_nro = readerCTe["NRO"].ToString();
-                    string p_xCpl = readerCTe["XCPL_OPC"].ToString();
-                    string p_xBairro = readerCTe["XBAIRRO"].ToString();
-                    string p_cMun = readerCTe["CMUN"].ToString();
-                    string p_xMun = readerCTe["XMUN"].ToString();
-                    string p_CEP = readerCTe["CEP_OPC"].ToString();
-                    string p_UF = readerCTe["UF"].ToString();
-                    string p_fone = readerCTe["FONE_OPC"].ToString();
-                    string p_email = readerCTe["EMAIL_OPC"].ToString();
-                    double p_vCarga = Convert.ToDouble(readerCTe["vCarga"].ToString());
-                    string p_cUnid = readerCTe["cUnid"].ToString();
-                    double p_qCarga = Convert.ToDouble(readerCTe["qCarga"].ToString());
-                    string p_tipo_carga = readerCTe["tipo_carga"].ToString();
-                    string p_descricao_produto = readerCTe["desc_prod_carga"].ToString();
+                    mod = Convert.ToInt32(readerMDFe["MOD"].ToString());
+                    serie = Convert.ToInt32(readerMDFe["SERIE"].ToString());
+                    nMDF = Convert.ToInt32(readerMDFe["NMDF"].ToString());
+                    modal = Convert.ToInt32(readerMDFe["MODAL"].ToString());
+                    dhEmi_300 = readerMDFe["dhEmi_300"].ToString();
+                    tpEmis = Convert.ToInt32(readerMDFe["TPEMIS"].ToString());
+                    procEmi = readerMDFe["PROCEMI"].ToString();
+                    verProc = readerMDFe["VERPROC"].ToString();
+                    UFIni = readerMDFe["UFINI"].ToString();
+                    UFFim = readerMDFe["UFFIM"].ToString();
+                    cMunCarrega = readerMDFe["CMUNCARREGA"].ToString();
+                    xMunCarrega = readerMDFe["XMUNCARREGA"].ToString();
+                    cnpj = readerMDFe["CNPJ"].ToString();
+                    string p_IE = readerMDFe["IE"].ToString();
+                    string p_xNome = readerMDFe["XNOME"].ToString();
+                    string p_xFant = readerMDFe["XFANT_OPC"].ToString();
+                    string p_xLgr = readerMDFe["XLGR"].ToString();
+                    string p_nro = readerMDFe["NRO"].ToString();
+                    string p_xCpl = readerMDFe["XCPL_OPC"].ToString();
+                    string p_xBairro = readerMDFe["XBAIRRO"].ToString();
+                    string p_cMun = readerMDFe["CMUN"].ToString();
+                    string p_xMun = readerMDFe["XMUN"].ToString();
+                    string p_CEP = readerMDFe["CEP_OPC"].ToString();
+                    string p_UF = readerMDFe["UF"].ToString();
+                    string p_fone = readerMDFe["FONE_OPC"].ToString();
+                    string p_email = readerMDFe["EMAIL_OPC"].ToString();
+                    double p_vCarga = Convert.ToDouble(readerMDFe["vCarga"].ToString());
+                    string p_cUnid = readerMDFe["cUnid"].ToString();
+                    double p_qCarga = Convert.ToDouble(readerMDFe["qCarga"].ToString());
+                    string p_tipo_carga = readerMDFe["tipo_carga"].ToString();
+                    string p_descricao_produto = readerMDFe["desc_prod_carga"].ToString();
                     string p_ncm = "";
                     string p_cean = "";
                     string p_infLotacao = mUtil.infLotacao(p_CEP, 0, 0, p_CEP, 0, 0);
@@ -566,13 +565,13 @@ namespace QuavoVex
                     string modEmisDFeImped = "";
                     string retira = "";
 
-                    string p_RESP_SEGURO = readerCTe["RESP_SEGURO"].ToString();
+                    string p_RESP_SEGURO = readerMDFe["RESP_SEGURO"].ToString();
                     string nomeContrata = "";
-                    string p_CNPJCPF_RESP_SEGURO = readerCTe["CNPJCPF_RESP_SEGURO"].ToString();
-                    string p_NOME_SEGURADORA = readerCTe["NOME_SEGURADORA"].ToString();
-                    string p_CNPJ_SEGURADORA = readerCTe["CNPJ_SEGURADORA"].ToString();
-                    string p_APOLICE_SEGURO = readerCTe["APOLICE_SEGURO"].ToString();
-                    string p_AVERBACAO_SEGURO = readerCTe["AVERBACAO_SEGURO"].ToString();
+                    string p_CNPJCPF_RESP_SEGURO = readerMDFe["CNPJCPF_RESP_SEGURO"].ToString();
+                    string p_NOME_SEGURADORA = readerMDFe["NOME_SEGURADORA"].ToString();
+                    string p_CNPJ_SEGURADORA = readerMDFe["CNPJ_SEGURADORA"].ToString();
+                    string p_APOLICE_SEGURO = readerMDFe["APOLICE_SEGURO"].ToString();
+                    string p_AVERBACAO_SEGURO = readerMDFe["AVERBACAO_SEGURO"].ToString();
 
                     if (p_APOLICE_SEGURO.Length > 0)
                     {
@@ -580,12 +579,12 @@ namespace QuavoVex
                         seg = mUtil.seg(p_RESP_SEGURO, p_CNPJCPF_RESP_SEGURO, nomeContrata, p_NOME_SEGURADORA, p_CNPJ_SEGURADORA, p_APOLICE_SEGURO, seguroAverb);
                     }
 
-                    ide_v3 = mUtil.ide_v3(cUF, tpAmb, tpEmit, modEmisDFeImped, mod, serie, nMDF, nCT, cDV, modal, dhEmi_300, tpEmis, procEmi, verProc, UFIni, UFFim, infMunCarrega, infPercurso, retira);
+                    ide_v3 = mUtil.ide_v3(cUF, tpAmb, tpEmit, modEmisDFeImped, mod, serie, nMDF, cMDF, cDV, modal, dhEmi_300, tpEmis, procEmi, verProc, UFIni, UFFim, infMunCarrega, infPercurso, retira);
 
                     emit = mUtil.emit(cnpj, p_IE, p_xNome, p_xFant, p_xLgr, p_nro, p_xCpl, p_xBairro, p_cMun, p_xMun, p_CEP, p_UF, p_fone, p_email);
 
-                    string p_xObs = readerCTe["obs_fiscal"].ToString();
-                    string p_infoContibuinte = readerCTe["obs_contribuinte"].ToString();
+                    string p_xObs = readerMDFe["obs_fiscal"].ToString();
+                    string p_infoContibuinte = readerMDFe["obs_contribuinte"].ToString();
 
                     infAdic = mUtil.infAdic(p_xObs, p_infoContibuinte);
 
@@ -595,7 +594,7 @@ namespace QuavoVex
 
             catch (Exception ex)
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
                 conMDFe.Dispose();
 
@@ -605,7 +604,7 @@ namespace QuavoVex
             }
             finally
             {
-                cmdCTe.Dispose();
+                cmdMDFe.Dispose();
                 conMDFe.Close();
             }
 
@@ -613,22 +612,22 @@ namespace QuavoVex
 
             string urlQrCode = "";
             int retornoSupl;
-            infQrParam = mUtil.infMDFeSupl(qrCode, chCTe, 1, _nomeCertificadoEmpresa, out urlQrCode, out retornoSupl, out urlChave);
+            infQrParam = mUtil.infMDFeSupl(qrCode, chMDFe, 1, _nomeCertificadoEmpresa, out urlQrCode, out retornoSupl, out urlChave);
 
-            retorno = mUtil.MDFe_NT2020001("3.00", chCTe, ide_v3, emit, rodo, infMunDescarga, seg, tot_v3, infRespTec, autXML, infAdic, "",
+            retorno = mUtil.MDFe_NT2020001("3.00", chMDFe, ide_v3, emit, rodo, infMunDescarga, seg, tot_v3, infRespTec, autXML, infAdic, "",
                     infQrParam, enviPred);
 
 
             OracleConnection conn2 = Classe.ConexaoBanco();
-            string chave = "UPDATE coml_mdfe "
-                           + " SET chave_mdfe = '" + (chCTe ?? string.Empty).Replace("'", "''") + "' "
+            string sqlChave = "UPDATE coml_mdfe "
+                           + " SET chave_mdfe = '" + (chMDFe ?? string.Empty).Replace("'", "''") + "' "
                            + " WHERE empresa = " + _empresa
                            + " AND filial = " + _filial
                            + " AND manifesto = " + pManifesto
                            + " AND serie = '" + (_numeroSerie ?? string.Empty).Replace("'", "''") + "'";
 
-            bool f = Classe.ExecutaDML(conn2, chave);
-            if (!f)
+            bool gravouChave = Classe.ExecutaDML(conn2, sqlChave);
+            if (!gravouChave)
             {
                 MessageBox.Show("Não foi possível realizar a gravação da chave do manifesto " + pManifesto,
                     "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -679,10 +678,10 @@ namespace QuavoVex
             {
                 conMDFe.Open();
 
-                OracleDataReader cteReader = Classe.DBReader();
-                cteReader = cmdNotaFiscal.ExecuteReader();
-                cteReader.Read();
-                if (cteReader["nota_min"].ToString() == "")
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdNotaFiscal.ExecuteReader();
+                readerMDFe.Read();
+                if (readerMDFe["nota_min"].ToString() == "")
                 {
                     MessageBox.Show("Não existem Manifestos a serem enviados para a Receita Federal.", "MDFe Belvebex", 
                         MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
@@ -691,10 +690,10 @@ namespace QuavoVex
                 }
                 else
                 {
-                    _notaIncial = Convert.ToInt32(cteReader["nota_min"].ToString());
-                    _notaFinal = Convert.ToInt32(cteReader["nota_max"].ToString());
-                    quantidadeNotas = Convert.ToInt32(cteReader["nota_media"].ToString());
-                    _idLote = Convert.ToInt32(cteReader["lote"].ToString());
+                    _notaIncial = Convert.ToInt32(readerMDFe["nota_min"].ToString());
+                    _notaFinal = Convert.ToInt32(readerMDFe["nota_max"].ToString());
+                    quantidadeNotas = Convert.ToInt32(readerMDFe["nota_media"].ToString());
+                    _idLote = Convert.ToInt32(readerMDFe["lote"].ToString());
                     txtNFfinal.Enabled = true;
                     btGerarNFeLote.Enabled = true;
                 }
@@ -741,12 +740,12 @@ namespace QuavoVex
             {
                 conMDFe.Open();
 
-                OracleDataReader cteReader = Classe.DBReader();
-                cteReader = cmdNotaFiscal.ExecuteReader();
+                OracleDataReader readerMDFe = Classe.DBReader();
+                readerMDFe = cmdNotaFiscal.ExecuteReader();
                 string _sLote = string.Empty;
-                while (cteReader.Read())
+                while (readerMDFe.Read())
                 {
-                    _sLote = cteReader["LOTE_NUMERO"].ToString();
+                    _sLote = readerMDFe["LOTE_NUMERO"].ToString();
                     cbConsultaLote.Items.Add(_sLote);
                 }
                 if (_sLote != "")

@@ -50,7 +50,7 @@ namespace QuavoVex
 
         private string _StringConexao = "";
 
-        private string _chaveNFE = string.Empty;
+        private string _chaveMDFe = string.Empty;
 
         private string _codigoMunicipioIBGE = "";
 
