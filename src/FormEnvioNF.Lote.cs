@@ -139,10 +139,10 @@ namespace QuavoVex
                             " and filial = " + this._filial +
                             " and manifesto in( " + cMDFSelecionados + ") " +
                             " and serie = :serie";
-                        bool flagC1_gridResumo = executaDMLParametros(cBD_nota_impressa, sSQL,
+                        bool sucessoUpd = executaDMLParametros(cBD_nota_impressa, sSQL,
                             new OracleParameter("serie", OracleType.VarChar) { Value = this._numeroSerie });
 
-                        if (!flagC1_gridResumo)
+                        if (!sucessoUpd)
                         {
                             MessageBox.Show("Erro na atualização do manifesto como impressa = sim.\n\n" + sSQL, "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         }
@@ -190,7 +190,7 @@ namespace QuavoVex
                 this.txtNFfinal.Focus();
                 return;
             }
-            if (Convert.ToInt32(this.txtNFfinal.Text) > Convert.ToInt32(this._notaFinal))
+            if (Convert.ToInt32(this.txtNFfinal.Text) > this._notaFinal)
             {
                 MessageBox.Show("O intervalo informado excede o número de Manifestos permitidos por Lote.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 this.txtNFfinal.Focus();
@@ -218,7 +218,7 @@ namespace QuavoVex
             string DescResposta = "";
             string DescRespostaErro = "";
             string retRecepcao = string.Empty; // substitui EnviaNotaResp
-            string DesnRetRecepcao = string.Empty; // substitui DescRespRecep
+            string DescRetRecepcao = string.Empty; // substitui DescRespRecep
             string dtRetRecepcao = string.Empty; // substitui DtRespRecep
             string errDescricao = string.Empty;
             string prefixoNota = string.Empty;
@@ -226,7 +226,7 @@ namespace QuavoVex
             bool validaLote = false;
             bool consistenciaNota = false;
             int codigoMensagem = 0;
-            int Ult_Num_Nota = 0;
+            int numeroManifesto = 0;
 
             #endregion
 
@@ -258,11 +258,11 @@ namespace QuavoVex
 
                 while (dat.Read())
                 {
-                    Ult_Num_Nota = Convert.ToInt32(dat["manifesto"].ToString());
+                    numeroManifesto = Convert.ToInt32(dat["manifesto"].ToString());
                     prefixoNota = dat["serie"].ToString();
                     result = string.Empty;
 
-                    result = this.enviaLote(Ult_Num_Nota);
+                    result = this.enviaLote(numeroManifesto);
 
                     if (this._flagErroNota)
                     {
@@ -274,7 +274,7 @@ namespace QuavoVex
                         validaLote = true;
                         strXmlEnvioEmProcessamento = result;
 
-                        this._gridResumo.AddItem(Ult_Num_Nota.ToString() + "\t" + prefixoNota + "\t" + dat["emissao"] + "\t" + this._chaveMDFe + "\t\tN");
+                        this._gridResumo.AddItem(numeroManifesto.ToString() + "\t" + prefixoNota + "\t" + dat["emissao"] + "\t" + this._chaveMDFe + "\t\tN");
                         this._gridResumo.SetCellCheck(this._gridResumo.Rows.Count - 1, 4, CheckEnum.Unchecked);
 
                         if (validaLote)
@@ -290,7 +290,7 @@ namespace QuavoVex
                             else
                             {
                                 // Envia lote com NFes
-                                Result = mUtil.EnviaMDFe(_siglaWS, _nomeCertificadoEmpresa, "3.00", strXmlEnvioEmProcessamento, out DescRespostaErro, out DescResposta, out codigoMensagem, out DesnRetRecepcao, out retRecepcao, out dtRetRecepcao, out errDescricao, _proxy, _usuario, _senha, _licenca_bibl_mdfe);
+                                Result = mUtil.EnviaMDFe(_siglaWS, _nomeCertificadoEmpresa, "3.00", strXmlEnvioEmProcessamento, out DescRespostaErro, out DescResposta, out codigoMensagem, out DescRetRecepcao, out retRecepcao, out dtRetRecepcao, out errDescricao, _proxy, _usuario, _senha, _licenca_bibl_mdfe);
 
                                 if (codigoMensagem == 103)
                                 {
@@ -302,7 +302,7 @@ namespace QuavoVex
                                                   " SET recibo = :recibo,  data_recibo = :data_recibo, mdfe_autorizada = 'N', LOTE_NUMERO = " + _idLote +
                                                   " WHERE empresa = " + this._empresa +
                                                   " AND filial = " + this._filial +
-                                                  " AND manifesto = " + Ult_Num_Nota +
+                                                  " AND manifesto = " + numeroManifesto +
                                                   " AND serie = :serie";
                                     bool bRes_EnviaLote = executaDMLParametros(bdRegProtocoloLote, strSQLProtocoloLote,
                                         new OracleParameter("recibo", OracleType.VarChar) { Value = retRecepcao },
@@ -311,7 +311,7 @@ namespace QuavoVex
 
                                     if (!bRes_EnviaLote)
                                     {
-                                        MessageBox.Show("Não foi possível realizar a gravação do Lote Nº " + _idLote.ToString() + " para a Nota Fiscal " + Ult_Num_Nota + ": " + strSQLProtocoloLote, "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                        MessageBox.Show("Não foi possível realizar a gravação do Lote Nº " + _idLote.ToString() + " para a Nota Fiscal " + numeroManifesto + ": " + strSQLProtocoloLote, "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                         return;
                                     }
 
@@ -347,7 +347,7 @@ namespace QuavoVex
 
                                             cmdAtualizaNota.CommandType = CommandType.Text;
                                             cmdAtualizaNota.CommandText = "UPDATE coml_mdfe  SET xml_assinado = :clb "
-                                                + " WHERE empresa = " + this._empresa + " AND filial =  " + this._filial + " AND manifesto = " + Ult_Num_Nota + " And serie = :serie";
+                                                + " WHERE empresa = " + this._empresa + " AND filial =  " + this._filial + " AND manifesto = " + numeroManifesto + " And serie = :serie";
 
                                             cmdAtualizaNota.Parameters.Add(new OracleParameter("clb", OracleType.Clob)).Value = tempBlbUpdate;
                                             cmdAtualizaNota.Parameters.Add(new OracleParameter("serie", OracleType.VarChar)).Value = prefixoNota;
@@ -372,21 +372,21 @@ namespace QuavoVex
                                         {
                                             bdAtualizaNota.Close();
                                             MessageBox.Show(Err1.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                            this._formErroNF.dadosGradeResumo(Ult_Num_Nota, prefixoNota, DesnRetRecepcao, DescResposta, string.Empty);
+                                            this._formErroNF.dadosGradeResumo(numeroManifesto, prefixoNota, DescRetRecepcao, DescResposta, string.Empty);
                                             this._formErroNF.ShowDialog();
                                         }
                                     }
                                     catch (Exception Err)
                                     {
                                         MessageBox.Show(Err.Message + "Não foi possível efetuar a atualização do manifesto na base de dados.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                        this._formErroNF.dadosGradeResumo(Ult_Num_Nota, prefixoNota, "Carta Correção NFe: Não foi possível efetuar a atualização do manifesto na base de dados.", Err.Message, string.Empty);
+                                        this._formErroNF.dadosGradeResumo(numeroManifesto, prefixoNota, "Carta Correção NFe: Não foi possível efetuar a atualização do manifesto na base de dados.", Err.Message, string.Empty);
                                         this._formErroNF.ShowDialog();
                                     }
                                 }
                                 else
                                 {
                                     MessageBox.Show("Não foi possível enviar o Lote de manifestos.\nVerifique as observações listadas e tente novamente.", "MDFe Belvebex", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                    this._formErroNF.dadosGradeResumo(Ult_Num_Nota, prefixoNota, DesnRetRecepcao, DescResposta, string.Empty);
+                                    this._formErroNF.dadosGradeResumo(numeroManifesto, prefixoNota, DescRetRecepcao, DescResposta, string.Empty);
                                     this._formErroNF.ShowDialog();
                                     return;
                                 }
