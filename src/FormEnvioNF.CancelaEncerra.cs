@@ -22,16 +22,16 @@ namespace QuavoVex
 	{
         private void btGerarXMLCancelamento_Click(object sender, System.EventArgs e)
         {
-            FormGerarXMLcancelamento codigoCancNF = new FormGerarXMLcancelamento(this);
-            codigoCancNF.ShowDialog();
+            FormGerarXMLcancelamento formXmlCancelamento = new FormGerarXMLcancelamento(this);
+            formXmlCancelamento.ShowDialog();
             int _notaFiscal = 0;
             string _serie = string.Empty;
             try
             {
-                if (codigoCancNF.flagRetornoCanc)
+                if (formXmlCancelamento.flagRetornoCanc)
                 {
-                    _notaFiscal = codigoCancNF.NotaFiscal;
-                    _serie = codigoCancNF.Serie;
+                    _notaFiscal = formXmlCancelamento.NotaFiscal;
+                    _serie = formXmlCancelamento.Serie;
                 }
                 else
                 {
@@ -45,7 +45,7 @@ namespace QuavoVex
             }
             finally
             {
-                codigoCancNF.Dispose();
+                formXmlCancelamento.Dispose();
             }
 
             Classe.Sessao = _sessaoAmbiente;
@@ -153,9 +153,9 @@ namespace QuavoVex
         private void btCertificadoDigital_Click(object sender, System.EventArgs e)
         {
             string _certificado = "";
-            string csSerialNumber = string.Empty;
+            string csMensagem = string.Empty;
             string csSubjectName = string.Empty;
-            string csThumbPrint = string.Empty;
+            string csCnpj = string.Empty;
             string csNumeroSerie = string.Empty;
             string csEmissorCert = string.Empty;
             string cdDataVal = string.Empty;
@@ -165,12 +165,12 @@ namespace QuavoVex
                             " where empresa = " + _empresa + " and filial = " + _filial;
 
             _certificado = Classe.DBRetornaValor(_sql);
-            mUtil.PegaDadosCertificado(ref _certificado, out csSerialNumber, out csSubjectName, out csThumbPrint, out csNumeroSerie, out csEmissorCert, out cdDataVal, out cdDataValFinal);
+            mUtil.PegaDadosCertificado(ref _certificado, out csMensagem, out csSubjectName, out csCnpj, out csNumeroSerie, out csEmissorCert, out cdDataVal, out cdDataValFinal);
             if (csSubjectName.Length != 0)
             {
                 MessageBox.Show("Certificado: " + _certificado + '\n' +
                                 "Titular: " + csSubjectName + '\n' +
-                                "CPF/CNPJ: " + csThumbPrint + '\n' +
+                                "CPF/CNPJ: " + csCnpj + '\n' +
                                 "série: " + csNumeroSerie + '\n' +
                                 "Emissor: " + csEmissorCert + '\n' +
                                 "Validade: " + cdDataVal + " à " + cdDataValFinal);
@@ -223,13 +223,13 @@ namespace QuavoVex
 
         private void btCancelarNFe_Click_1(object sender, EventArgs e)
         {
-            FormCancelarNF btCancelarNFe = new FormCancelarNF(this);
-            btCancelarNFe.Text = "Cancelar MDFe";
-            btCancelarNFe.ShowDialog();
+            FormCancelarNF formCancelar = new FormCancelarNF(this);
+            formCancelar.Text = "Cancelar MDFe";
+            formCancelar.ShowDialog();
 
-            if (!btCancelarNFe.flagRetornoCanc)
+            if (!formCancelar.flagRetornoCanc)
             {
-                btCancelarNFe.Dispose();
+                formCancelar.Dispose();
                 return;
             }
 
@@ -241,14 +241,14 @@ namespace QuavoVex
             DateTime dataNF = data.AddMinutes(-15.0);
             string dt_cancelamento = dataNF.ToString("yyyy-MM-dd HH:mm:ss");
 
-            int _notaFiscal = btCancelarNFe.notaFiscal;
-            string _serie = btCancelarNFe.Serie;
+            int _notaFiscal = formCancelar.notaFiscal;
+            string _serie = formCancelar.Serie;
 
-            string justificativa = btCancelarNFe.justificativa;
+            string justificativa = formCancelar.justificativa;
             if (justificativa.Length == 0)
             {
                 MessageBox.Show("É necessário informar uma justificativa para o cancelamento do Manifesto");
-                btCancelarNFe.Dispose();
+                formCancelar.Dispose();
                 return;
             }
 
@@ -266,7 +266,7 @@ namespace QuavoVex
 
             int cancelou = 0;
 
-            btCancelarNFe.Dispose();
+            formCancelar.Dispose();
 
 
             Classe.Sessao = _sessaoAmbiente;
@@ -428,13 +428,13 @@ namespace QuavoVex
 
         private void btEncerrarMdfe_Click(object sender, EventArgs e)
         {
-            FormCancelarNF btCancelarNFe = new FormCancelarNF(this);
-            btCancelarNFe.Text = "Encerrar MDFe";
-            btCancelarNFe.ShowDialog();
+            FormCancelarNF formCancelar = new FormCancelarNF(this);
+            formCancelar.Text = "Encerrar MDFe";
+            formCancelar.ShowDialog();
 
-            if (!btCancelarNFe.flagRetornoCanc)
+            if (!formCancelar.flagRetornoCanc)
             {
-                btCancelarNFe.Dispose();
+                formCancelar.Dispose();
                 return;
             }
 
@@ -451,8 +451,8 @@ namespace QuavoVex
             DateTime dataCanc = data2.AddMinutes(-15.0);
             string _dtEmissaoNF = dataCanc.ToString("yyyy-MM-dd");
 
-            int _notaFiscal = btCancelarNFe.notaFiscal;
-            string _serie = btCancelarNFe.Serie;
+            int _notaFiscal = formCancelar.notaFiscal;
+            string _serie = formCancelar.Serie;
 
             string status = "";
             string motivo = "";
@@ -471,7 +471,7 @@ namespace QuavoVex
 
             string auxRetornoMDFe = string.Empty;
 
-            btCancelarNFe.Dispose();
+            formCancelar.Dispose();
 
             Classe.Sessao = _sessaoAmbiente;
             OracleConnection cnAux = Classe.ConexaoBanco();
