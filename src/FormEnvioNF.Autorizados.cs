@@ -145,23 +145,23 @@ namespace QuavoVex
 
         private string FormataCPFeCNPJ(String Dado, int Tipo)
         {
-            string IE;
+            string documento;
             try
             {
                 if (Tipo == 0)
                 {
-                    IE = String.Format("{0}.{1}.{2}/{3}-{4}", Dado.Substring(0, 2), Dado.Substring(2, 3), Dado.Substring(5, 3), Dado.Substring(8, 4), Dado.Substring(12, 2));
+                    documento = String.Format("{0}.{1}.{2}/{3}-{4}", Dado.Substring(0, 2), Dado.Substring(2, 3), Dado.Substring(5, 3), Dado.Substring(8, 4), Dado.Substring(12, 2));
                 }
                 else
                 {
-                    IE = String.Format("{0}.{1}.{2}-{3}", Dado.Substring(0, 3), Dado.Substring(3, 3), Dado.Substring(6, 3), Dado.Substring(9, 2));
+                    documento = String.Format("{0}.{1}.{2}-{3}", Dado.Substring(0, 3), Dado.Substring(3, 3), Dado.Substring(6, 3), Dado.Substring(9, 2));
                 }
             }
             catch
             {
-                IE = "Não foi possível formatar o CNPJ";
+                documento = "Não foi possível formatar o CNPJ";
             }
-            return IE;
+            return documento;
         }
 
   
@@ -316,11 +316,8 @@ namespace QuavoVex
                 return;
             }
 
-            int nInicial        = 0;
-            int nFinal          = 0;
-            
-            nInicial            = buscarNotas.notaInicial;
-            nFinal              = buscarNotas.notaFinal;
+            int nInicial        = buscarNotas.notaInicial;
+            int nFinal          = buscarNotas.notaFinal;
             string nLote        = buscarNotas.Lote;
            
             buscarNotas.Dispose();
@@ -359,13 +356,10 @@ namespace QuavoVex
                 OracleDataReader dr = Classe.DBReader();
                 dr = comando.ExecuteReader();
 
-                int i = 1;
-
                 while (dr.Read())   //--Percorrer cada registro do reader
                 {
                     _gridResumo.AddItem(dr["manifesto"] + "\t" + dr["emissao"] + "\t" + dr["chave_mdfe"] + "\t\t" + dr["obs"] + "\t" + dr["impressa"]);
                                        
-                    i++;
                     _gridResumo.SetCellCheck(_gridResumo.Rows.Count - 1, 3, CheckEnum.Unchecked);
                     btGerarPDFlote.Enabled = true;
                 }
@@ -457,14 +451,14 @@ namespace QuavoVex
                                 }
                             }
 
-                            if (!geraXml(numeroNota, numeroSerieNota, @nomeHistorico))
+                            if (!geraXml(numeroNota, numeroSerieNota, nomeHistorico))
                             {
                                 gridEmail.SetData(linha, 2, "Falha no Envio. Não foi possível gerar o Arquivo XML.");
                                 continue;
                             }
 
 
-                            if (!criarArquivoZip(numeroNota, numeroSerieNota, @nomeHistorico, boleto))
+                            if (!criarArquivoZip(numeroNota, numeroSerieNota, nomeHistorico, boleto))
                             {
                                 gridEmail.SetData(linha, 2, "Falha no Envio. " + resumoEmail);
                                 continue;
@@ -540,7 +534,7 @@ namespace QuavoVex
                 string selecionar = string.Empty;
 
                 string mansLote = string.Empty;
-                string mansLoteCancelada = string.Empty;
+                string mansLoteNaoImpressa = string.Empty;
 
                 string impressa = string.Empty;
                 for (int linha = 1; linha < _gridResumo.Rows.Count; linha++)
@@ -566,12 +560,12 @@ namespace QuavoVex
 
                         if (impressa == "N")
                         {
-                            if (mansLoteCancelada != string.Empty)
+                            if (mansLoteNaoImpressa != string.Empty)
                             {
-                                mansLoteCancelada += ",";
+                                mansLoteNaoImpressa += ",";
                             }
 
-                            mansLoteCancelada += manifesto;
+                            mansLoteNaoImpressa += manifesto;
                         }
                     }
                 }
@@ -654,7 +648,7 @@ namespace QuavoVex
                     }
                 }
 
-                if (mansLoteCancelada != "")
+                if (mansLoteNaoImpressa != "")
                 {
                     Classe.Sessao = _sessaoAmbiente;
 
@@ -663,11 +657,11 @@ namespace QuavoVex
                                         " set impressa = 'S' " +
                                         " where empresa = " + _empresa +
                                         " and filial = " + _filial +
-                                        " and manifesto in( " + mansLoteCancelada + ")" +
+                                        " and manifesto in( " + mansLoteNaoImpressa + ")" +
                                         "  and serie = '" + (_numeroSerie ?? "").Replace("'", "''") + "'";
 
-                    bool fase = Classe.ExecutaDML(upConec, sqlImpresa);
-                    if (fase == false)
+                    bool sucessoUpd = Classe.ExecutaDML(upConec, sqlImpresa);
+                    if (sucessoUpd == false)
                     {
                         MessageBox.Show("Erro na atualização do manifesto como impressa = sim.\n\n" + sqlImpresa, "MDFe Belvebex", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                     }
@@ -721,7 +715,7 @@ namespace QuavoVex
 
                         string numeroNota = _gridResumo.GetData(i, 0).ToString();
                         string numeroSerieNota = "0";
-                        if (!geraXml(@numeroNota, @numeroSerieNota, @nomeHistorico))
+                        if (!geraXml(numeroNota, numeroSerieNota, nomeHistorico))
                         {
                             msgFalha = msgFalha + numeroNota + ", ";
                         }

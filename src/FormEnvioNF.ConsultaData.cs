@@ -12,13 +12,6 @@ namespace QuavoVex
         #region BuscarNFautorizadas_data
         private void BuscarNFautorizadas_data(int notainicial, int notafinal)
         {
-            int _notainicial = 0; 
-            int _notafinal = 0;
-
-            _notainicial = notainicial;
-            _notafinal = notafinal;
-
-
             Resumo();
             painelResumoNFeLote.Controls.Add(_gridResumo);
             Classe.Sessao = _sessaoAmbiente;
@@ -41,9 +34,9 @@ namespace QuavoVex
 
             tmp_sql_cmd.Parameters.Add("p_empresa", OracleType.Number, 3).Value = _empresa;
             tmp_sql_cmd.Parameters.Add("p_filial", OracleType.Number, 3).Value = _filial;
-            tmp_sql_cmd.Parameters.Add("p_nota_inicial", OracleType.Number, 10).Value = _notainicial;
-            tmp_sql_cmd.Parameters.Add("p_nota_final", OracleType.Number, 10).Value = _notafinal;
-            tmp_sql_cmd.Parameters.Add("p_serie", OracleType.VarChar, 2).Value = txtSerieLote.Text.ToString();
+            tmp_sql_cmd.Parameters.Add("p_nota_inicial", OracleType.Number, 10).Value = notainicial;
+            tmp_sql_cmd.Parameters.Add("p_nota_final", OracleType.Number, 10).Value = notafinal;
+            tmp_sql_cmd.Parameters.Add("p_serie", OracleType.VarChar, 2).Value = txtSerieLote.Text;
 
             OracleDataReader rs;
             try
@@ -51,12 +44,10 @@ namespace QuavoVex
                 tmp_sql_cnn.Open();
                 rs = Classe.DBReader();
                 rs = tmp_sql_cmd.ExecuteReader();
-                int i = 1;
                 while (rs.Read())
                 {
                     btGerarPDFlote.Enabled = true;
                     _gridResumo.AddItem(rs["manifesto"] + "\t" + rs["emissao"] + "\t" + rs["chave_mdfe"] + "\t\t" + rs["obs"] + "\t" + rs["impressa"]);
-                    i++;
                     _gridResumo.SetCellCheck(_gridResumo.Rows.Count - 1, 3, CheckEnum.Checked);
                 }
             }
