@@ -181,12 +181,12 @@ namespace QuavoVex
 		private string criaArquivo(string pNotaSerie, string pXmlNfe)
 		{
 			string _pathXML = _pastaNFE + "ErroXML\\" + "Lote-" + _idLote + "-Nota-" + pNotaSerie + ".xml";
-			FileStream myfw = new FileStream(_pathXML, FileMode.Append);
-			StreamWriter sw = new StreamWriter(myfw, Encoding.UTF8);
+			FileStream arquivo = new FileStream(_pathXML, FileMode.Append);
+			StreamWriter sw = new StreamWriter(arquivo, Encoding.UTF8);
 			sw.Write(pXmlNfe);
 			sw.Flush();
 			sw.Close();
-			myfw.Close();
+			arquivo.Close();
 			return _pathXML;
 		}
 
@@ -313,12 +313,12 @@ namespace QuavoVex
 			}
 			
 			pCaminho = _pastaNFE + "\\MDFE_" + pNotaFiscal + "_" + pSerie + ".xml";
-			FileStream myfw = new FileStream(pCaminho, FileMode.Create);
-			StreamWriter sw = new StreamWriter(myfw, Encoding.UTF8);
+			FileStream arquivo = new FileStream(pCaminho, FileMode.Create);
+			StreamWriter sw = new StreamWriter(arquivo, Encoding.UTF8);
 			sw.Write(_sXml);
 			sw.Flush();
 			sw.Close();
-			myfw.Close();
+			arquivo.Close();
 
 			return true;
 		}

@@ -234,7 +234,7 @@ namespace QuavoVex
             }
 
             _formErroNF = new FormErroNF(this);
-            _formErroNF.paramentros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
+            _formErroNF.parametros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
             _formErroNF.montaGradeResumo();
 
             DateTime data = DateTime.Now;
@@ -439,7 +439,7 @@ namespace QuavoVex
             }
 
             _formErroNF = new FormErroNF(this);
-            _formErroNF.paramentros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
+            _formErroNF.parametros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
             _formErroNF.montaGradeResumo();            
 
             DateTime data = DateTime.Now;
@@ -638,7 +638,7 @@ namespace QuavoVex
             montaGradeResumo();
 
             _formErroNF = new FormErroNF(this);
-            _formErroNF.paramentros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
+            _formErroNF.parametros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
             _formErroNF.montaGradeResumo();
 
             int codigo_status = 0;

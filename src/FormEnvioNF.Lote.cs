@@ -232,7 +232,7 @@ namespace QuavoVex
 
             // Frm de Nota com problemas
             _formErroNF = new FormErroNF(this);
-            _formErroNF.paramentros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
+            _formErroNF.parametros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
             _formErroNF.montaGradeResumo();
 
             // Busca Notas Fiscais do intervalo informados                                    
@@ -437,7 +437,7 @@ namespace QuavoVex
 
             // Frm de Nota com problemas
             _formErroNF = new FormErroNF(this);
-            _formErroNF.paramentros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
+            _formErroNF.parametros(_empresa, _filial, Convert.ToInt32(_usuarioAmbiente), _sessaoAmbiente);
             _formErroNF.montaGradeResumo();
 
             int ret = 0;

@@ -690,7 +690,7 @@ namespace QuavoVex
                 }
                 else
                 {
-                    _notaIncial = Convert.ToInt32(readerMDFe["nota_min"].ToString());
+                    _notaInicial = Convert.ToInt32(readerMDFe["nota_min"].ToString());
                     _notaFinal = Convert.ToInt32(readerMDFe["nota_max"].ToString());
                     quantidadeNotas = Convert.ToInt32(readerMDFe["nota_media"].ToString());
                     _idLote = Convert.ToInt32(readerMDFe["lote"].ToString());
@@ -701,7 +701,7 @@ namespace QuavoVex
                 {
                     _notaFinal = quantidadeNotas;
                 }
-                txtNFinicial.Text = _notaIncial.ToString();
+                txtNFinicial.Text = _notaInicial.ToString();
                 txtNFfinal.Text = _notaFinal.ToString();
                 gbNFeLote.Text = " Lote " + _idLote.ToString() + " ";
             }

@@ -120,7 +120,7 @@ namespace QuavoVex
 
         private string hostEmail = string.Empty;
 
-        private int ide_mode = 55;
+        private int ide_mod = 55;
 
         private string ide_verProc = "1.10";
 
@@ -160,7 +160,7 @@ namespace QuavoVex
 
         private int _notaFinal;
 
-        private int _notaIncial;
+        private int _notaInicial;
 
         private OracleDataAdapter adapter;
 
@@ -398,7 +398,7 @@ namespace QuavoVex
 
                 try
                 {
-                    ide_mode = Convert.ToInt32(_modeloNFE);
+                    ide_mod = Convert.ToInt32(_modeloNFE);
                 }
                 catch
                 {

@@ -34,7 +34,7 @@ namespace QuavoVex
             CancelButton = btFechar;
         }
 
-        public void paramentros(int empresa, int filial, int usuario, string sessao)
+        public void parametros(int empresa, int filial, int usuario, string sessao)
         {
             _empresa = empresa;
             _filial = filial;
